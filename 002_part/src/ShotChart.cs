@@ -53,6 +53,30 @@ public class HomeTeam
 }
 
 [System.Serializable]
+public class Player
+{
+    public string Id;
+    public string Name;
+    public string Number;
+    public string ImageURl;
+    public string TeamName;
+    public string TeamColor;
+}
+
+[System.Serializable]
+public class Shot
+{
+    public string Id;
+    public string PlayerId;
+    public string Period;
+    public float X;
+    public float Y;
+    public string Description;
+    public string Clock;
+    public string Prize;
+}
+
+[System.Serializable]
 public class Quarter
 {
     /// <summary>

@@ -11,6 +11,10 @@ using System.Xml;
 using System.IO;
 using Vuforia;
 
+/// <summary>
+/// Drives the screen overlay for the AR court: quarter buttons, player card, sideline ads, the
+/// past-games menu and panel visibility for each game and scan state.
+/// </summary>
 public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandler, IPointerClickHandler {
 
     public enum UIState
@@ -48,6 +52,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     #endregion
 
     #region UI
+    /// <summary>
+    /// Raised with GAME_ID each time a ball tap opens the player card.
+    /// </summary>
     public UnityAction<string> OnSubmitShotsData;
 
     public UIState UI_STATE = UIState.None;
@@ -57,6 +64,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     public bool onMenuClick;
 
     private int _gameCardCount;
+    /// <summary>
+    /// Sprite to put back on the selected quarter button when another one is chosen.
+    /// </summary>
     public Sprite _lastSprite;
 
     private CanvasGroup _playerCardCG;
@@ -65,12 +75,20 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     private CanvasGroup _errorPanelCG;
     private CanvasGroup _optionButtonCG;
 
+    /// <summary>
+    /// Every object added to the menu scroll content, destroyed together in OnBackClick.
+    /// </summary>
     private List<GameObject> gameIdList;
     #endregion
 
     private Thread _myUIThread;
 
 
+    /// <summary>
+    /// The first UIController to wake becomes Instance; later ones have their game object
+    /// destroyed. GameManager.Instance must already exist, and each cached panel must carry a
+    /// CanvasGroup.
+    /// </summary>
     private void Awake ()
     {
         if (Instance == null)
@@ -92,6 +110,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         GameManager.Instance.OnShowIngameShotChart += ShowIngameShotChart;
         GameManager.Instance.OnVuMarkScanPostGameIDToServer += PostGameIdToUserProfile;
 
+        // Quarter 1 starts selected. Its current sprite is kept for when it is deselected, and it
+        // shows its pressed sprite.
         _lastPressedButton = TopQuarterPanelButtons[0];
         _lastSprite = TopQuarterPanelButtons[0].image.sprite;
         TopQuarterPanelButtons[0].image.sprite = TopQuarterPanelButtons[0].spriteState.pressedSprite;
@@ -99,6 +119,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     }
     void Update ()
     {
+        // Physics.Raycast only hits colliders and ignores UI. The isPlayerCardOn and onMenuClick
+        // checks below keep taps from passing through an open card or menu.
         if (Input.GetMouseButtonDown(0))
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
@@ -106,8 +128,12 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             if (Physics.Raycast(ray, out hit))
             {
 
+                // A ball opens the player card only while no card is showing. The hit object's
+                // name is what LoadPlayerData receives.
                 if (hit.transform.tag == "BasketBall" && !isPlayerCardOn)
                 {
+                    // The first ball tapped stays in lastShotIdGameObject until ClosePlayerCard
+                    // clears it; later taps do not replace it.
                     if (GameManager.Instance.lastShotIdGameObject == null)
                     {
                         GameManager.Instance.lastShotIdGameObject = hit.transform.gameObject;
@@ -123,6 +149,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                 //FOR Sideline ads
                 else if (hit.transform.tag.Equals("sideline1") && !isPlayerCardOn && !onMenuClick)
                 {
+                    // Ad links open only when neither the player card nor the right menu is up.
                     Application.OpenURL(GameManager.Instance.SIDELINEAD1_URL);
                 }
                 else if (hit.transform.tag.Equals("sideline2") && !isPlayerCardOn && !onMenuClick)
@@ -132,6 +159,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             }
         }
 
+        // The card counts as shown from 0.8 alpha, so during the 1 s fade-in another ball tap is
+        // accepted until then. These flags are recomputed every frame and override values set
+        // elsewhere.
         if (_playerCardCG.alpha >= 0.8f)
         {
             isPlayerCardOn = true;
@@ -154,6 +184,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         if (isLoading)
         {
             LoadingImage.transform.parent.gameObject.SetActive(true);
+            // Spins at 100 degrees per second. isLoading may also be set from worker threads.
             LoadingImage.transform.Rotate(Vector3.back * Time.deltaTime * 100);
         }
         else
@@ -169,6 +200,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         ReadGameState();
     }
     #region Quarter
+    /// <summary>
+    /// Clears current data, then sets PERIOD before loading, since the load reads it. Buttons 0 to
+    /// 3 are quarters 1 to 4 and button 4 is OT, so the array needs at least five entries.
+    /// </summary>
     public void SelectQuarter_1 ()
     {
         ErrorCourtPanelObject.SetActive(false);
@@ -180,6 +215,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         _lastPressedButton.image.sprite = _lastSprite;
 
 
+        // The previous button has already got its stored sprite back. After the first switch that
+        // stored sprite is a button's disabledSprite, not its normal one.
         TopQuarterPanelButtons[0].image.sprite = TopQuarterPanelButtons[0].spriteState.pressedSprite;
         _lastPressedButton = TopQuarterPanelButtons[0];
         _lastSprite = TopQuarterPanelButtons[0].spriteState.disabledSprite;
@@ -230,6 +267,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         _lastSprite = TopQuarterPanelButtons[3].spriteState.disabledSprite;
         DataDispatcher.Instance.LoadShortChartData();
     }
+    /// <summary>
+    /// Outside Postgame, or when HasOT is neither "true" nor "false", the data is reset but nothing
+    /// is loaded.
+    /// </summary>
     public void Select_OT ()
     {
         ErrorCourtPanelObject.SetActive(false);
@@ -246,6 +287,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         // Show error panel if the game does not have OT.
         if (GameManager.Instance.GAME_STATE == GameManager.GameState.Postgame)
         {
+            // HasOT is compared as case-sensitive text.
             if (DataDispatcher.Instance.shotChartData.HasOT == "true")
             {
                 ErrorCourtPanelObject.SetActive(false);
@@ -262,6 +304,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     #endregion
     public void ClickMenuButton ()
     {
+        // The fetch starts only when _myUIThread already holds a thread, which
+        // PostGameIdToUserProfile creates after a scan. Before any scan the menu opens with no
+        // cards.
         if (_myUIThread != null)
         {
             isLoading = true;
@@ -271,12 +316,19 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         onMenuClick = true;
         UI_STATE = UIState.RightMenu;
 
+        // Slides the panel left by its own width over 0.25 s, and OnBackClick slides it right by
+        // the same amount. Example: width 400 at x 0 goes to -400 and back to 0, so open and close
+        // must alternate.
         float panelWidth = RightMenuPanelObject.GetComponent<RectTransform>().sizeDelta.x;
         float moveAmount = RightMenuPanelObject.transform.localPosition.x - (panelWidth);
 
         RightMenuPanelObject.transform.DOLocalMoveX(moveAmount, 0.25f);
     }
 
+    /// <summary>
+    /// Update sets isPlayerCardOn again from alpha each frame, so it reads true during the early
+    /// part of the 0.5 s fade-out.
+    /// </summary>
     public void ClosePlayerCard ()
     {
         isPlayerCardOn = false;
@@ -285,22 +337,32 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         _playerCardCG.blocksRaycasts = false;
         if (GameManager.Instance.lastShotIdGameObject != null)
         {
+            // Also fades the tapped shot's own info canvas and releases it, so the next ball
+            // tapped is remembered.
             GameManager.Instance.lastShotIdGameObject.GetComponent<PlayerCard>().PlayerInfoCanvas.GetComponent<CanvasGroup>().DOFade(0f, 0.3f);
             GameManager.Instance.lastShotIdGameObject = null;
         }
     }
 
+    /// <summary>
+    /// Runs every frame and rewrites panel alpha and input flags from GAME_STATE, SCAN_STATE and
+    /// UI_STATE. Changes made elsewhere to these groups last only while the current state leaves
+    /// that group alone.
+    /// </summary>
     void ReadGameState ()
     {
 
         switch (GameManager.Instance.GAME_STATE)
         {
+            // Pregame and Error show the error panel, and only GameState.None hides it again.
             case GameManager.GameState.Pregame:
                 ErrorText.text = "No stats are currently available. \nPlease check back when the game starts.";
                 _errorPanelCG.alpha = 1f;
                 _errorPanelCG.interactable = true;
                 _errorPanelCG.blocksRaycasts = true;
                 break;
+            // Live and finished games share one table. The Ingame UI state only hides the option
+            // buttons, and RightMenu leaves them as they are.
             case GameManager.GameState.Ingame:
             case GameManager.GameState.Postgame:
                 if (GameManager.Instance.SCAN_STATE == GameManager.ScanState.VuMarkScan)
@@ -450,6 +512,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                     }
                 }
 
+                // Hides the top panel in RightMenu even when SCAN_STATE matches neither branch
+                // above.
                 if (UI_STATE == UIState.RightMenu)
                 {
                     _topPanelCG.alpha = 0f;
@@ -478,6 +542,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         }
     }
 
+    /// <summary>
+    /// Tracking events only set SCAN_STATE; ReadGameState turns that into panel changes on the next
+    /// frame.
+    /// </summary>
     void OnVuMarkFound ()
     {
         GameManager.Instance.SCAN_STATE = GameManager.ScanState.VuMarkScan;
@@ -489,14 +557,23 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         GameManager.Instance.SCAN_STATE = GameManager.ScanState.VuMarkLost;
     }
 
+    /// <summary>
+    /// The blocking request runs on its own thread so frames keep rendering. It shares _myUIThread
+    /// with the past-games fetch.
+    /// </summary>
     private void PostGameIdToUserProfile ()
     {
         _myUIThread = new Thread(PostGameId);
         _myUIThread.Start();
     }
 
+    /// <summary>
+    /// Posts the scanned game to the fan's profile and adds the ids from the reply to vuMarkIdList,
+    /// off the main thread.
+    /// </summary>
     void PostGameId()
     {
+        // With no SSO ticket nothing is posted and vuMarkIdList stays as it is.
         if (GameManager.Instance.SSO_TICKET != string.Empty)
         {
 
@@ -506,6 +583,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
 
             List<Entry> entryList = new List<Entry>();
             Entry entry = new Entry();
+            // The request holds a single entry, vumark_id set to the current GAME_ID, sent with
+            // operation MERGE.
             entry.Key = "vumark_id";
             entry.Value = GameManager.Instance.GAME_ID;
             entryList.Add(entry);
@@ -520,6 +599,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                 if (request != null)
                 {
                     request.Method = "POST";
+                    // 12000 ms: writing the body and reading the response each give up after 12
+                    // seconds, and the failure lands in the catch below.
                     request.Timeout = 12000;
                     request.ContentType = "application/json";
                     request.Headers.Add("X-TellaLia-Ticket", GameManager.Instance.SSO_TICKET);
@@ -539,19 +620,37 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
 
                             string result = sr.ReadToEnd();
 
+                            // The id list is cut from the raw response text, not deserialized.
+                            // Example: for
+                            // ...{"Key":"vumark_id","Values":{"Value":["a1","b2"]}}... the slice
+                            // runs from just after the key prefix to the first "}}", giving
+                            // "Values":{"Value":["a1","b2"].
                             int start = result.IndexOf("{\"Key\":\"vumark_id\",", StringComparison.Ordinal) + "{\"Key\":\"vumark_id\",".Length;
                             int end = result.IndexOf("}}", StringComparison.Ordinal);
 
+                            // The first "}}" in the whole response must follow the key prefix.
+                            // Otherwise the length is negative, Substring throws, and the catch
+                            // below logs it with nothing added.
                             string memberIdList = result.Substring(start, end - start);
                             
+                            // If the slice holds no Values array, only the game just posted is
+                            // recorded locally.
                             if (memberIdList.Contains("\"Values\":{\"Value\":["))
                             {
+                                // Continuing the example, the text between "Value":[ and the last
+                                // ] is "a1","b2".
                                 start = memberIdList.IndexOf("\"Value\":[", StringComparison.Ordinal) + "\"Value\":[".Length;
                                 end = memberIdList.LastIndexOf("]", StringComparison.Ordinal);
                                 string vuMarkId = memberIdList.Substring(start, end - start);
 
+                                // Splitting on commas and stripping quotes and spaces yields a1
+                                // and b2. An id that itself holds a comma or quote would be cut or
+                                // changed.
                                 string[] ids = vuMarkId.Split(',');
 
+                                // Ids are appended, never replaced or checked for repeats. Every
+                                // successful post adds the server's whole list again, and each
+                                // copy later gets its own game card.
                                 foreach (string id in ids)
                                 {
                                     string cleanedUpId = id.Replace("\"", string.Empty);
@@ -588,6 +687,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             }
         }
     }
+    /// <summary>
+    /// Worker-thread body: downloads each stored id's boxscore XML and queues one game card per id.
+    /// </summary>
     void GetPastGameScores()
     {
         foreach (string vumarkId in GameManager.Instance.vuMarkIdList)
@@ -597,10 +699,17 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
 
                 Debug.Log("GetpastGameScore for : " + vumarkId);
                 XmlDocument myXmlDocument = new XmlDocument();
+                // A null resolver stops the loader fetching external DTDs or entities named in the
+                // downloaded document.
                 myXmlDocument.XmlResolver = null;
 
+                // Load blocks this worker thread for each id in turn, so the cards arrive one
+                // download at a time.
                 myXmlDocument.Load(GameManager.Instance.GAMESTATE_URL + vumarkId);
 
+                // Unity objects may only be created and changed on the main thread, so card
+                // building goes through the dispatcher. Exceptions inside this action are thrown
+                // there later and escape the surrounding try.
                 UnityMainThreadDispatcher.Instance().Enqueue(() =>
                 {
                     GameObject insObj = Instantiate(GameCard) as GameObject;
@@ -608,10 +717,15 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                     insObj.transform.localScale = new Vector3(1, 1, 1);
                     insObj.name = vumarkId;
 
+                    // Shows only the first ten characters. For a timestamp laid out as
+                    // YYYY-MM-DDThh:mm:ss that is the date part; a shorter value makes Substring
+                    // throw.
                     string timestamp = myXmlDocument.SelectSingleNode("Boxscore/Timestamp").InnerText;
                     insObj.GetComponent<GameCardView>().GameDateText.text = timestamp.Substring(0, 10);
 
                     XmlNodeList awayNodeList = myXmlDocument.SelectNodes("Boxscore/AwayTeam");
+                    // With several AwayTeam elements the last one wins; with none the card keeps
+                    // the prefab's text. HomeTeam below works the same way.
                     foreach (XmlElement x in awayNodeList)
                     {
                         insObj.GetComponent<GameCardView>().AwayTeamText.text = x.GetAttribute("Name");
@@ -637,6 +751,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             catch (Exception e)
             {
                 Debug.Log("Exception");
+                // Clearing isLoading here stops the spinner when a download fails.
                 isLoading = false;
                 Debug.Log("Error: " + e.ToString());
                 if (_myUIThread.IsAlive)
@@ -645,9 +760,12 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                     _myUIThread.Abort();
                 }
             }
+            // This count sets the scroll limit in OnDragBegin.
             _gameCardCount++;
         }
 
+        // The back button is queued after every card action and kept in gameIdList, so OnBackClick
+        // removes it with the cards.
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             GameObject insObj = Instantiate(BackButton) as GameObject;
@@ -656,6 +774,8 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             insObj.SetActive(true);
             gameIdList.Add(insObj);
         });
+        // Set on the worker thread as soon as the actions are queued, so the spinner can stop
+        // before the cards are built.
         isLoading = false;
         if (_myUIThread.IsAlive)
         {
@@ -664,6 +784,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         }
     }
 
+    /// <summary>
+    /// Destroys every card and the back button, slides the panel out and zeroes the count used by
+    /// the scroll clamp.
+    /// </summary>
     public void OnBackClick ()
     {
         foreach (GameObject o in gameIdList)
@@ -681,10 +805,17 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         _gameCardCount = 0;
     }
 
+    /// <summary>
+    /// Called every frame while the menu is open, not only on drag, so the clamp also holds while
+    /// the scroll view is still moving.
+    /// </summary>
     public void OnDragBegin ()
     {
         float gameCardHeight = GameCard.GetComponent<RectTransform>().sizeDelta.y;
         float yPos = ScrollView.GetComponent<ScrollRect>().content.localPosition.y;
+        // Keeps content y between -6 and one card height per fetched id. Example: 3 cards of
+        // height 200 allow up to 600, so 650 snaps to 600 and -10 snaps to -6. With no cards, any
+        // y of 0 or more snaps to 0.
         if (yPos >= (_gameCardCount * gameCardHeight))
         {
             ScrollView.GetComponent<ScrollRect>().content.localPosition = new Vector2(ScrollView.GetComponent<ScrollRect>().content.localPosition.x, gameCardHeight * _gameCardCount);
@@ -695,6 +826,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         }
     }
 
+    /// <summary>
+    /// UI_STATE changes only once the 0.1 s fade completes. Until then ReadGameState keeps applying
+    /// the previous state.
+    /// </summary>
     public void ShowOptionButtons ()
     {
         _optionButtonCG.DOFade(1, 0.1f).OnComplete(delegate
@@ -708,6 +843,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         ClickLoadShotChart();
     }
 
+    /// <summary>
+    /// Clears shared game state before quitting. Application.Quit is ignored in the Editor, where
+    /// the app stays open in the cleared state.
+    /// </summary>
     public void OnClickQuit ()
     {
         GameManager.Instance.GAME_STATE = GameManager.GameState.None;
@@ -722,6 +861,9 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         Application.Quit();
     }
 
+    /// <summary>
+    /// The spinner stays on until isLoading is cleared; this method only sets it.
+    /// </summary>
     public void ClickViewHighlights ()
     {
         UI_STATE = UIState.VideoMode;
@@ -741,12 +883,16 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             GameManager.Instance.OnLoadShotChart();
         }
 
+        // The refresh timer runs only for a live game; a finished game's chart loads once.
         if (GameManager.Instance.GAME_STATE == GameManager.GameState.Ingame)
         {
             GameManager.Instance.StartRefreshTimer();
         }
     }
 
+    /// <summary>
+    /// Stops video and refresh before resetting data, then returns to the option buttons.
+    /// </summary>
     public void BackToOptions ()
     {
         if (GameManager.Instance.OnStopVideoHighlights != null)
@@ -774,14 +920,27 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     }
 }
 
+/// <summary>
+/// Matches the "Values":{"Value":...} shape. The reply is read by string search, so these classes
+/// shape only the request JSON.
+/// </summary>
 public class Values
 {
     public string Value { get; set; }
 }
 
+/// <summary>
+/// One key/value pair in the profile request; PostGameId fills Key and Value only.
+/// </summary>
 public class Entry
 {
     public string Key { get; set; }
     public string Value { get; set; }
     public Values Values { get; set; }
+}
+
+public class UserProfile
+{
+    public string Operation { get; set; }
+    public List<Entry> Entry { get; set; }
 }
