@@ -14,7 +14,7 @@ static class Program
         while (!EngineLoop.HasQuit && (line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            Scenes.Do(line);
+            EngineLoop.Run(Scenes.Do(line));
         }
         if (!EngineLoop.HasQuit)
         {

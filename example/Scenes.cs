@@ -30,8 +30,9 @@ public static class Scenes
         EngineLoop.Frame();
     }
 
-    /// <summary>Runs one command line, then the loop about a second ("wait S": S seconds).</summary>
-    public static void Do(string line)
+    /// <summary>Carries out one command line; gives how long the loop should run after it: about a
+    /// second, S seconds for "wait S".</summary>
+    public static float Do(string line)
     {
         string[] words = line.Trim().Split(new[] { ' ' }, 2);
         string arg = words.Length > 1 ? words[1].Trim() : "";
@@ -59,7 +60,7 @@ public static class Scenes
             case "": seconds = 0; break;
             default: Console.WriteLine("unknown command: " + line); seconds = 0; break;
         }
-        EngineLoop.Run(seconds);
+        return seconds;
     }
 
     static VuMarkManager Marker() { return TrackerManager.Instance.GetStateManager().GetVuMarkManager(); }

@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name; }
-
         /// <summary>Takes effect at the end of the frame, children included.</summary>
         public static void Destroy(Object obj) { EngineLoop.Destroy(obj); }
 
@@ -74,8 +72,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
         public Transform transform { get; private set; }
-
-        public GameObject() : this("New Game Object") { }
 
         /// <summary>With typeof(RectTransform) among the types the object gets a RectTransform.</summary>
         public GameObject(string name, params Type[] componentTypes)
@@ -157,11 +153,10 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
+        public string tag { get { return go.tag; } }
         public override string name { get { return go.name; } set { go.name = value; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
     }
@@ -177,7 +172,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Vector3 localEulerAngles;
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Transform parent { get { return _parent; } }
 
         public void SetParent(Transform newParent)
         {
@@ -281,7 +276,7 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, IPhonePlayer, Android }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, IPhonePlayer }
 
     public static class Application
     {
@@ -334,7 +329,7 @@ namespace UnityEngine
         static int loading;
         internal static bool quitRequested;
 
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         public static bool HasQuit { get; private set; }
 
         /// <summary>Runs one frame: Start, Update, invokes, coroutines, tweens, then the
