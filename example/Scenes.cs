@@ -111,7 +111,7 @@ public static class Scenes
             if (c is RawImage r) text.Append(" texture=" + (r.texture == null ? "none" : r.texture.name) + " alpha=" + r.color.a.ToString("0.00"));
             if (c is CanvasGroup g) text.Append(" alpha=" + g.alpha.ToString("0.00"));
             if (c is Renderer m) text.Append(" renderer=" + (m.enabled ? "on" : "off"));
-            if (c is MeshRenderer e) text.Append(" texture=" + (e.material.mainTexture == null ? "none" : e.material.mainTexture.name) + " cutoff=" + e.material.GetFloat("_Cutoff").ToString("0.00"));
+            if (c is MeshRenderer e && e.material.mainTexture != null) text.Append(" texture=" + e.material.mainTexture.name + " cutoff=" + e.material.GetFloat("_Cutoff").ToString("0.00"));
             if (c is SpriteRenderer s) text.Append(" sprite=" + s.sprite.name + " alpha=" + s.color.a.ToString("0.00"));
             if (c is Collider k) text.Append(" collider=" + (k.enabled ? "on" : "off"));
             if (c is LineRenderer l) text.Append(" line=" + l.positionCount + (l.positionCount > 0 ? " to " + l.GetPosition(l.positionCount - 1) : ""));
