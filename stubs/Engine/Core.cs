@@ -50,8 +50,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            go.keptOnLoad = true;
+            ((GameObject)target).keptOnLoad = true;
         }
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
@@ -507,15 +506,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj == null) return;
-            GameObject go = obj as GameObject;
-            if (go == null)
-            {
-                Component c = (Component)obj;
-                if (c is MonoBehaviour cm) Finish(cm);
-                c.gameObject.components.Remove(c);
-                c.destroyed = true;
-                return;
-            }
+            GameObject go = (GameObject)obj;
             foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
             foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>()) Finish(mb);
             go.transform.SetParent(null);
@@ -540,7 +531,7 @@ namespace UnityEngine
     {
         internal static Object Instantiate(Object original)
         {
-            GameObject source = original as GameObject ?? ((Component)original).gameObject;
+            GameObject source = (GameObject)original;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject copy = null;
             EngineLoop.Build(() =>
@@ -550,7 +541,7 @@ namespace UnityEngine
                 foreach (KeyValuePair<Object, Object> pair in map.ToList())
                     if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             });
-            return map[original];
+            return copy;
         }
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
