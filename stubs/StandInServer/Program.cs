@@ -134,7 +134,9 @@ static class Program
     static int Reply(Stream stream, int status, string type, byte[] body)
     {
         string reason = status == 200 ? "OK" : status == 401 ? "Unauthorized" : "Not Found";
-        Send(stream, "HTTP/1.1 " + status + " " + reason + "\r\nContent-Type: " + type + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+        // Mono's client reads Proxy-Connection, not Connection, from a proxy's reply; without it
+        // it would send its next request on this connection after we close it.
+        Send(stream, "HTTP/1.1 " + status + " " + reason + "\r\nContent-Type: " + type + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
         stream.Write(body, 0, body.Length);
         stream.Flush();
         return status;
