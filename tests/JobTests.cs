@@ -192,10 +192,12 @@ public class JobTests
         Assert.Equal("https://media.example/teamsites/team/media/ar-highlights-0029900003.mp4", player.VideoPath);
         Assert.Equal(0, GameObject.Find("Court").GetComponent<MeshRenderer>().material.GetFloat("_Cutoff"));
 
+        player.Control.Seek(5000);
         Scenes.Do("lose");
         Assert.False(player.Control.IsPlaying());
         Scenes.Do("scan 03");
         Assert.True(player.Control.IsPlaying());
+        Assert.Equal(5000, player.Control.GetCurrentTimeMs());
 
         Scenes.Do("options");
         Assert.False(player.Control.IsPlaying());

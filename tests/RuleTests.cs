@@ -1,7 +1,5 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
@@ -59,21 +57,13 @@ public class ProfileReplyRules
     /// <summary>The profile service answers with the reply given.</summary>
     static void PostWithReply(string reply)
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-        using (HttpListener service = new HttpListener())
+        string url;
+        using (HttpListener service = Listen(out url))
         {
-            service.Prefixes.Add(url);
-            service.Start();
             bool answered = false;
             new Thread(() =>
             {
-                HttpListenerContext context = service.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes(reply);
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                Reply(service.GetContext(), reply);
                 answered = true;
             }).Start();
             StartAR(signedIn: true);
@@ -173,6 +163,28 @@ public class GameStateRules
     }
 
     [Fact]
+    public void AMarkerSeenWhileTheLastGameLoadsIsTheGameThatLoads()
+    {
+        StartAR();
+        string url;
+        using (HttpListener boxScores = Listen(out url))
+        {
+            GameManager.Instance.GAMESTATE_URL = url;
+            Scenes.Do("scan 01");
+            HttpListenerContext first = boxScores.GetContext();
+            Scenes.Do("lose");
+            Scenes.Do("scan 03");
+            HttpListenerContext second = boxScores.GetContext();
+            Reply(first, "<Boxscore><State>P</State></Boxscore>");
+            Thread.Sleep(500);
+            Reply(second, "<Boxscore><State>F</State></Boxscore>");
+            Until(() => UIController.Instance.UI_STATE == UIController.UIState.OptionButtons);
+        }
+        Assert.Equal(GameManager.GameState.Postgame, GameManager.Instance.GAME_STATE);
+        Assert.Equal("15603", GameManager.Instance.GAME_ID);
+    }
+
+    [Fact]
     public void OvertimeInALiveGameShowsNothing()
     {
         StartAR();
@@ -201,6 +213,43 @@ public class MenuRules
     }
 
     [Fact]
+    public void ARepeatedPostAddsNoIdTwice_AndAGameThatFailsToLoadIsSkipped()
+    {
+        StartAR(signedIn: true);
+        ScanGame("03");
+        Until(() => GameManager.Instance.vuMarkIdList.Contains("15603"));
+        GameManager.Instance.GAME_ID = "15699";
+        GameManager.Instance.OnVuMarkScanPostGameIDToServer();
+        Until(() => GameManager.Instance.vuMarkIdList.Contains("15699"));
+        Assert.Equal(new[] { "15603", "15699" }, GameManager.Instance.vuMarkIdList);
+        Scenes.Do("menu");
+        Until(() => GameObject.Find("BackButton(Clone)") != null && GameObject.Find("15603") != null);
+        Assert.Null(GameObject.Find("15699"));
+    }
+
+    [Fact]
+    public void AMenuOpenedWhileAPostRunsListsItsGames()
+    {
+        StartAR(signedIn: true);
+        ScanGame("03");
+        Until(() => GameManager.Instance.vuMarkIdList.Contains("15603"));
+        string url;
+        using (HttpListener service = Listen(out url))
+        {
+            GameManager.Instance.VUMARKLIST_URL = url;
+            GameManager.Instance.GAMESTATE_URL = url;
+            GameManager.Instance.OnVuMarkScanPostGameIDToServer();
+            HttpListenerContext post = service.GetContext();
+            Scenes.Do("menu");
+            HttpListenerContext boxScore = service.GetContext();
+            Reply(post, "{\"Entry\":[{\"Key\":\"vumark_id\",\"Values\":{\"Value\":[\"15603\",\"15604\"]}}]}");
+            Thread.Sleep(500);
+            Reply(boxScore, "<Boxscore><Timestamp>2026-11-03T19:30:00</Timestamp><AwayTeam Name=\"Lakeshore\" Score=\"108\" TriCode=\"LKS\"/><HomeTeam Name=\"Harborview\" Score=\"112\" TriCode=\"HBG\"/></Boxscore>");
+            Until(() => GameObject.Find("BackButton(Clone)") != null && GameObject.Find("15603") != null);
+        }
+    }
+
+    [Fact]
     public void TheScrollIsClampedBetweenMinusSixAndACardHeightPerGame()
     {
         StartAR(signedIn: true);
@@ -221,7 +270,7 @@ public class MenuRules
 public class VideoRules
 {
     [Fact]
-    public void PausingTheVideoCancelsItsCompletion()
+    public void PausingStoppingOrOpeningAnotherVideoCancelsTheCompletion_ASpeedChangeMovesIt()
     {
         AVProWrapper wrapper = PlayHighlights("03");
         MediaPlayer player = wrapper.GetAVProMediaPlayer;
@@ -230,7 +279,40 @@ public class VideoRules
         player.Control.Seek(player.DurationMs - 100);
         wrapper.Play();
         wrapper.Pause();
-        EngineLoop.Run(3);
+        EngineLoop.Run(2.5f);
         Assert.Equal(0, completed);
+
+        player.Control.Seek(player.DurationMs - 100);
+        wrapper.Play();
+        wrapper.Stop();
+        EngineLoop.Run(2.5f);
+        Assert.Equal(0, completed);
+
+        player.Control.Seek(player.DurationMs - 100);
+        wrapper.Play();
+        wrapper.SetVideoURL("https://media.example/teamsites/team/media/ar-highlights-0029900004.mp4", true);
+        EngineLoop.Run(2.5f);
+        Assert.Equal(0, completed);
+
+        player.Control.Seek(player.DurationMs - 4000);
+        wrapper.Play();
+        wrapper.SetSpeed(4);
+        EngineLoop.Run(3.5f);
+        Assert.Equal(1, completed);
+    }
+}
+
+public class ShotChartRules
+{
+    [Fact]
+    public void AnArcDrawsAllItsPointsAtAnyDrawSpeed()
+    {
+        StartAR();
+        DataDispatcher.Instance.ShotBallTemplate.GetComponent<BezierCurve>().drawSpeed = 3;
+        ScanGame("03");
+        Shots("s0301");
+        LineRenderer line = GameObject.Find("s0301").GetComponent<LineRenderer>();
+        Until(() => line.positionCount == 50);
+        for (int i = 1; i < 50; i++) Assert.True(line.GetPosition(i).y > 0);
     }
 }

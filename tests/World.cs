@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -71,6 +74,26 @@ static class World
     public static string[] Balls()
     {
         return GameObject.FindObjectsOfType<PlayerCard>().Select(c => c.name).OrderBy(n => n).ToArray();
+    }
+
+    /// <summary>A web service on this machine whose replies the test gives.</summary>
+    public static HttpListener Listen(out string url)
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+        probe.Stop();
+        HttpListener service = new HttpListener();
+        service.Prefixes.Add(url);
+        service.Start();
+        return service;
+    }
+
+    public static void Reply(HttpListenerContext context, string reply)
+    {
+        byte[] body = Encoding.UTF8.GetBytes(reply);
+        context.Response.OutputStream.Write(body, 0, body.Length);
+        context.Response.Close();
     }
 
     public static int Count(string analyticsEvent)

@@ -52,11 +52,14 @@ public class AVProWrapper : MonoBehaviour {
         init = false;
         avProMediaPlayer.Control.Stop();
         avProMediaPlayer.Control.Seek(0f);
+        // A stopped video reports no completion either.
+        CancelInvoke();
     }
 
     /// Load a new video file into AVPro
     public void SetVideoURL (string videoUrl, bool autoPlay) {
         avProMediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, videoUrl, autoPlay);
+        CancelInvoke();
         StopAllCoroutines();
         StartCoroutine(WaitForVideoToLoad());
     }
@@ -64,7 +67,7 @@ public class AVProWrapper : MonoBehaviour {
     void DelayedDuration () {
         // Check seektime of video and Play Status of video to set up invoke duration
         // Doing this makes sure that we are resetting the invoke everytime .play is called
-        float duration = ((avProMediaPlayer.Info.GetDurationMs() - avProMediaPlayer.Control.GetCurrentTimeMs()) / 1000f) + 2;
+        float duration = ((avProMediaPlayer.Info.GetDurationMs() - avProMediaPlayer.Control.GetCurrentTimeMs()) / 1000f) / avProMediaPlayer.Control.GetPlaybackRate() + 2;
         Debug.Log("<color=green>Calling video complete in </color>" + duration);
         Invoke("OnVideoComplete", duration);
     }
@@ -82,6 +85,11 @@ public class AVProWrapper : MonoBehaviour {
 
     public void SetSpeed (float playbackSpeed) {
         avProMediaPlayer.Control.SetPlaybackRate(playbackSpeed);
+        // A pending completion timer is measured again at the new rate.
+        if (IsInvoking("OnVideoComplete")) {
+            CancelInvoke();
+            DelayedDuration();
+        }
     }
 
     // For reversal, avpro must be paused

@@ -41,13 +41,13 @@ public class BezierCurve : MonoBehaviour {
             DrawQuadCurve();
         }
 
-        // Adds one vertex per frame until all numPoints are shown; count is a float so drawSpeed
-        // can step fractionally, though (int)count truncates.
+        // Shows drawSpeed more vertices per frame until all numPoints are shown; count is a float
+        // so drawSpeed can step fractionally.
         if (finishCalculation && count < numPoints)
         {
-            lineRenderer.positionCount++;
-            lineRenderer.SetPosition((int)count, positions[(int)count]);
             count += drawSpeed;
+            lineRenderer.positionCount = Mathf.Min((int)count, numPoints);
+            lineRenderer.SetPositions(positions);
         }
 
     }
@@ -72,9 +72,8 @@ public class BezierCurve : MonoBehaviour {
 
         for (int i = 0; i < numPoints; i++)
         {
-            // t runs from 0 to 49/50, so the last point falls short of point1; with 50 points,
-            // i=25 gives t=0.5.
-            float t = (float)i / (float)numPoints;
+            // t runs from 0 to 1, so the last point is point1.
+            float t = (float)i / (float)(numPoints - 1);
             positions[i] = CalculateLinerBezierPoint(t, point0.position, point1.position);
             lineRenderer.SetPosition(i, positions[i]);
         }
@@ -89,7 +88,7 @@ public class BezierCurve : MonoBehaviour {
 
             for (int i = 0; i < numPoints; i++)
             {
-                float t = (float)i / (float)numPoints;
+                float t = (float)i / (float)(numPoints - 1);
                 // Positions are only computed here; Update reveals them gradually.
                 positions[i] = CalculateQuadraticBezierPoint(t, point0.position, p1, point2.position);
         }

@@ -206,7 +206,7 @@ public class GameManager : MonoBehaviour
             Instance.GAME_STATE = GameState.None;
             Instance.GAME_ID = string.Empty;
             Instance.lastShotIdGameObject = null;
-            Instance.vuMarkIdList.Clear();
+            lock (Instance.vuMarkIdList) Instance.vuMarkIdList.Clear();
             Instance.currentVuMarkID = string.Empty;
 
             DataDispatcher.Instance.prizeDictionary.Clear();
@@ -222,9 +222,9 @@ public class GameManager : MonoBehaviour
         finally
         {
             Debug.Log("_myGMThread is complete with game state: " + GAME_STATE);
-            // In the finally block the thread is still the one running this method, so IsAlive is
-            // true here and Abort ends it from inside.
-            if (_myGMThread.IsAlive == true)
+            // Only the thread that the field still holds ends itself here; a later scan's thread
+            // is left to finish.
+            if (_myGMThread == Thread.CurrentThread)
             {
                 Debug.Log("Stopping GM Thread");
                 _myGMThread.Abort();
@@ -308,13 +308,13 @@ public class GameManager : MonoBehaviour
     {
         instructionIndex++;
 
-        // The first Next shows the second instruction image; any later press loads the next scene
-        // in the build order.
+        // The first Next shows the second instruction image; the second loads the next scene in
+        // the build order, and later presses do nothing.
         if (instructionIndex == 1)
         {
             InstructionImage.sprite = InstructionScreenImages[1];
         }
-        else
+        else if (instructionIndex == 2)
         {
             StartCoroutine(LoadNextSceneAfter(0.2f));
         }

@@ -50,9 +50,9 @@ public class PlayerCard : MonoBehaviour
     {
         if (_playerInfoCanvasCG.alpha >= 0.9f)
         {
-            // Spins at a fixed 30 degrees per second, and only while the canvas is nearly faded
+            // Spins at rotateSpeed degrees per second, and only while the canvas is nearly faded
             // in. A card fading out stops turning.
-            PlayerInfoCanvas.transform.Rotate(Vector3.up * Time.deltaTime * 30f);
+            PlayerInfoCanvas.transform.Rotate(Vector3.up * Time.deltaTime * rotateSpeed);
         }
     }
 

@@ -648,18 +648,19 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                                 // changed.
                                 string[] ids = vuMarkId.Split(',');
 
-                                // Ids are appended, never replaced or checked for repeats. Every
-                                // successful post adds the server's whole list again, and each
-                                // copy later gets its own game card.
+                                // Ids are appended; one already in the list is skipped, so a
+                                // repeated post gives no second game card.
+                                lock (GameManager.Instance.vuMarkIdList)
                                 foreach (string id in ids)
                                 {
                                     string cleanedUpId = id.Replace("\"", string.Empty);
-                                    GameManager.Instance.vuMarkIdList.Add(cleanedUpId.Trim());
+                                    if (!GameManager.Instance.vuMarkIdList.Contains(cleanedUpId.Trim()))
+                                        GameManager.Instance.vuMarkIdList.Add(cleanedUpId.Trim());
                                 }
                             }
                             else
                             {
-                                GameManager.Instance.vuMarkIdList.Add(GameManager.Instance.GAME_ID);
+                                lock (GameManager.Instance.vuMarkIdList) GameManager.Instance.vuMarkIdList.Add(GameManager.Instance.GAME_ID);
                             }
 
                         }
@@ -675,11 +676,14 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             finally
             {
                 Debug.Log("_myUIThread Complete with vuMarkIdList count: " + GameManager.Instance.vuMarkIdList.Count);
+                lock (GameManager.Instance.vuMarkIdList)
                 foreach (string s in GameManager.Instance.vuMarkIdList)
                 {
                     Debug.Log(s);
                 }
-                if (_myUIThread.IsAlive)
+                // Only while the shared field still holds this thread; a menu fetch started since
+                // is left to finish.
+                if (_myUIThread == Thread.CurrentThread)
                 {
                     Debug.Log("Aborting UI Thread");
                     _myUIThread.Abort();
@@ -692,7 +696,10 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     /// </summary>
     void GetPastGameScores()
     {
-        foreach (string vumarkId in GameManager.Instance.vuMarkIdList)
+        // Walks a copy, as a post or a quit may change the list meanwhile on another thread.
+        string[] vumarkIds;
+        lock (GameManager.Instance.vuMarkIdList) vumarkIds = GameManager.Instance.vuMarkIdList.ToArray();
+        foreach (string vumarkId in vumarkIds)
         {
             try
             {
@@ -754,11 +761,6 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                 // Clearing isLoading here stops the spinner when a download fails.
                 isLoading = false;
                 Debug.Log("Error: " + e.ToString());
-                if (_myUIThread.IsAlive)
-                {
-                    Debug.Log("Exception: Aborting UI Thread");
-                    _myUIThread.Abort();
-                }
             }
             // This count sets the scroll limit in OnDragBegin.
             _gameCardCount++;
@@ -777,7 +779,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         // Set on the worker thread as soon as the actions are queued, so the spinner can stop
         // before the cards are built.
         isLoading = false;
-        if (_myUIThread.IsAlive)
+        if (_myUIThread == Thread.CurrentThread)
         {
             Debug.Log("Aborting UI Thread");
             _myUIThread.Abort();
@@ -852,7 +854,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         GameManager.Instance.GAME_STATE = GameManager.GameState.None;
         GameManager.Instance.GAME_ID = string.Empty;
         GameManager.Instance.lastShotIdGameObject = null;
-        GameManager.Instance.vuMarkIdList.Clear();
+        lock (GameManager.Instance.vuMarkIdList) GameManager.Instance.vuMarkIdList.Clear();
         GameManager.Instance.currentVuMarkID = string.Empty;
         DataDispatcher.Instance.prizeDictionary.Clear();
         GameManager.Instance.StopRefreshTimer();

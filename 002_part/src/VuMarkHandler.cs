@@ -83,7 +83,7 @@ void OnDestroy()
             {
                 if(VideoPlayerObject.activeSelf)
                 {
-                    VideoPlayerController.Instance.PlayVideo();
+                    VideoPlayerController.Instance.avproWrapper.Play();
                      
                 }
                 return;
@@ -99,7 +99,7 @@ void OnDestroy()
             isFirstShotChartDetection = false;
             GameManager.Instance.StopRefreshTimer();
             DataDispatcher.Instance.ResetAllData();
-            GameManager.Instance.vuMarkIdList.Clear();
+            lock (GameManager.Instance.vuMarkIdList) GameManager.Instance.vuMarkIdList.Clear();
             GameManager.Instance.VuMarkDetected(vumarkID);
 
             // VuMarkDetected can show the video again, so it is checked after the call.

@@ -5,13 +5,18 @@ public class WebcamTexture : MonoBehaviour {
 
     [SerializeField]
     RawImage webcam;
+    WebCamTexture cameraFeed;
 
     void Start () {
         // Uses the default camera. Play starts capture, which the RawImage displays.
-        WebCamTexture cameraFeed = new WebCamTexture();
+        cameraFeed = new WebCamTexture();
         webcam.texture = cameraFeed;
         cameraFeed.Play();
     }
     void Update () {
+    }
+    void OnDestroy () {
+        // Releases the camera when the scene is unloaded.
+        cameraFeed.Stop();
     }
 }

@@ -15,6 +15,7 @@ namespace RenderHeads.Media.AVProVideo
         void Seek(float timeMs);
         float GetCurrentTimeMs();
         void SetPlaybackRate(float rate);
+        float GetPlaybackRate();
     }
 
     public interface IPlaybackInfo
@@ -58,6 +59,8 @@ namespace RenderHeads.Media.AVProVideo
         public float GetCurrentTimeMs() { return timeMs; }
 
         public void SetPlaybackRate(float rate) { this.rate = rate; }
+
+        public float GetPlaybackRate() { return rate; }
 
         public float GetDurationMs() { return DurationMs; }
 

@@ -262,6 +262,8 @@ namespace UnityEngine
         public void CancelInvoke() { invokes.Clear(); }
 
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
+
+        public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
     }
 
     public static class Time

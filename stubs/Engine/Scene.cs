@@ -7,6 +7,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
+    public static class Mathf
+    {
+        public static int Min(int a, int b) { return a < b ? a : b; }
+    }
+
     public struct Vector2
     {
         public float x, y;
@@ -100,6 +105,8 @@ namespace UnityEngine
         public WebCamTexture() { name = "WebCamTexture"; }
 
         public void Play() { isPlaying = true; }
+
+        public void Stop() { isPlaying = false; }
     }
 
     public class Sprite : Object
@@ -150,6 +157,12 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position)
         {
             if (index >= 0 && index < points.Count) points[index] = position;
+        }
+
+        /// <summary>Sets the first positionCount vertices from the array.</summary>
+        public void SetPositions(Vector3[] positions)
+        {
+            for (int i = 0; i < points.Count && i < positions.Length; i++) points[i] = positions[i];
         }
 
         public Vector3 GetPosition(int index) { return points[index]; }
