@@ -19,7 +19,7 @@ public class AnalyticsHandler : MonoBehaviour {
     bool countDwellTime;
 
     void Start () {
-        SubmitShare += OnSumbitShare;
+        SubmitShare += OnSubmitShare;
         SubmitMarkerData += OnSubmitMarkerData;
         SubmitGameIdData += OnSubmitGameIdData;
         SubmitShotTapped += OnSubmitShotsTapped;
@@ -71,7 +71,7 @@ public class AnalyticsHandler : MonoBehaviour {
         dwellTime = 0;
     }
 
-    void OnSumbitShare (ShareData shareData) {
+    void OnSubmitShare (ShareData shareData) {
         Analytics.CustomEvent("SHARE", shareData.ShareDataDict);
     }
 

@@ -52,7 +52,7 @@ public class BezierCurve : MonoBehaviour {
 
     }
 
-    Vector3 CalculateLinerBezierPoint(float t, Vector3 p0, Vector3 p1)
+    Vector3 CalculateLinearBezierPoint(float t, Vector3 p0, Vector3 p1)
     {
         return p0 + (t * (p1 - p0));
     }
@@ -74,7 +74,7 @@ public class BezierCurve : MonoBehaviour {
         {
             // t runs from 0 to 1, so the last point is point1.
             float t = (float)i / (float)(numPoints - 1);
-            positions[i] = CalculateLinerBezierPoint(t, point0.position, point1.position);
+            positions[i] = CalculateLinearBezierPoint(t, point0.position, point1.position);
             lineRenderer.SetPosition(i, positions[i]);
         }
 

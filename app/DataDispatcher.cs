@@ -35,10 +35,10 @@ public class DataDispatcher : MonoBehaviour
 
     void Start()
     {
-        GameManager.Instance.OnLoadShotChart += LoadShortChartData;
+        GameManager.Instance.OnLoadShotChart += LoadShotChartData;
     }
 
-    public void LoadShortChartData()
+    public void LoadShotChartData()
     {
         StartCoroutine(GetShotChartFromURL(GameManager.Instance.SHOTCHART_URL + GameManager.Instance.GAME_ID));
     }

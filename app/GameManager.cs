@@ -91,9 +91,9 @@ public class GameManager : MonoBehaviour
         LoadAllURLs();
         // Process-wide: any HTTPS request through ServicePointManager is accepted only when the
         // chain reports no policy errors.
-        ServicePointManager.ServerCertificateValidationCallback = delegate (object p1 , X509Certificate p2 , X509Chain p3 , SslPolicyErrors p4)
+        ServicePointManager.ServerCertificateValidationCallback = delegate (object sender , X509Certificate certificate , X509Chain chain , SslPolicyErrors sslPolicyErrors)
         {
-            return p4 == SslPolicyErrors.None;
+            return sslPolicyErrors == SslPolicyErrors.None;
         };
         vuMarkIdList = new List<string>();
         triCodePrimaryTeamColor = new Dictionary<string, string>();
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour
         {
             Debug.Log("Refreshing shot data! " + Instance.GAME_STATE + " , " + Instance.PERIOD + " , timer:  " + refreshTimer);
             DataDispatcher.Instance.ResetAllData();
-            DataDispatcher.Instance.LoadShortChartData();
+            DataDispatcher.Instance.LoadShotChartData();
         }
         refreshTimer++;
     }

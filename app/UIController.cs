@@ -78,7 +78,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     /// <summary>
     /// Every object added to the menu scroll content, destroyed together in OnBackClick.
     /// </summary>
-    private List<GameObject> gameIdList;
+    private List<GameObject> menuObjectList;
     #endregion
 
     private Thread _myUIThread;
@@ -101,7 +101,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         _onBoardingPanelCG = OnboardingPanel.GetComponent<CanvasGroup>();
         _optionButtonCG = OptionButtonCanvas.GetComponent<CanvasGroup>();
         _errorPanelCG = ErrorPanel.GetComponent<CanvasGroup>();
-        gameIdList = new List<GameObject>();
+        menuObjectList = new List<GameObject>();
 
         defaultTrackableEventHandler.TrackingFound += OnVuMarkFound;
         defaultTrackableEventHandler.TrackingLost += OnVuMarkLost;
@@ -220,7 +220,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         TopQuarterPanelButtons[0].image.sprite = TopQuarterPanelButtons[0].spriteState.pressedSprite;
         _lastPressedButton = TopQuarterPanelButtons[0];
         _lastSprite = TopQuarterPanelButtons[0].spriteState.disabledSprite;
-        DataDispatcher.Instance.LoadShortChartData();
+        DataDispatcher.Instance.LoadShotChartData();
     }
 
     public void SelectQuarter_2 ()
@@ -235,7 +235,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         TopQuarterPanelButtons[1].image.sprite = TopQuarterPanelButtons[1].spriteState.pressedSprite;
         _lastPressedButton = TopQuarterPanelButtons[1];
         _lastSprite = TopQuarterPanelButtons[1].spriteState.disabledSprite;
-        DataDispatcher.Instance.LoadShortChartData();
+        DataDispatcher.Instance.LoadShotChartData();
     }
 
     public void SelectQuarter_3 ()
@@ -250,7 +250,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         TopQuarterPanelButtons[2].image.sprite = TopQuarterPanelButtons[2].spriteState.pressedSprite;
         _lastPressedButton = TopQuarterPanelButtons[2];
         _lastSprite = TopQuarterPanelButtons[2].spriteState.disabledSprite;
-        DataDispatcher.Instance.LoadShortChartData();
+        DataDispatcher.Instance.LoadShotChartData();
     }
 
     public void SelectQuarter_4 ()
@@ -265,7 +265,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
         TopQuarterPanelButtons[3].image.sprite = TopQuarterPanelButtons[3].spriteState.pressedSprite;
         _lastPressedButton = TopQuarterPanelButtons[3];
         _lastSprite = TopQuarterPanelButtons[3].spriteState.disabledSprite;
-        DataDispatcher.Instance.LoadShortChartData();
+        DataDispatcher.Instance.LoadShotChartData();
     }
     /// <summary>
     /// Outside Postgame, or when HasOT is neither "true" nor "false", the data is reset but nothing
@@ -291,7 +291,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             if (DataDispatcher.Instance.shotChartData.HasOT == "true")
             {
                 ErrorCourtPanelObject.SetActive(false);
-                DataDispatcher.Instance.LoadShortChartData();
+                DataDispatcher.Instance.LoadShotChartData();
             }
             else if (DataDispatcher.Instance.shotChartData.HasOT == "false")
             {
@@ -751,7 +751,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
                     }
 
                     insObj.GetComponent<GameCardView>().LoadImage();
-                    gameIdList.Add(insObj);
+                    menuObjectList.Add(insObj);
                     insObj.SetActive(true);
                 });
             }
@@ -766,15 +766,15 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
             _gameCardCount++;
         }
 
-        // The back button is queued after every card action and kept in gameIdList, so OnBackClick
-        // removes it with the cards.
+        // The back button is queued after every card action and kept in menuObjectList, so
+        // OnBackClick removes it with the cards.
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             GameObject insObj = Instantiate(BackButton) as GameObject;
             insObj.transform.SetParent(ScrollContent.transform);
             insObj.transform.localScale = new Vector3(1, 1, 1);
             insObj.SetActive(true);
-            gameIdList.Add(insObj);
+            menuObjectList.Add(insObj);
         });
         // Set on the worker thread as soon as the actions are queued, so the spinner can stop
         // before the cards are built.
@@ -792,7 +792,7 @@ public class UIController : MonoBehaviour, IPointerUpHandler, IPointerDownHandle
     /// </summary>
     public void OnBackClick ()
     {
-        foreach (GameObject o in gameIdList)
+        foreach (GameObject o in menuObjectList)
         {
             Destroy(o);
         }
