@@ -73,7 +73,7 @@ public class BezierCurve : MonoBehaviour {
         for (int i = 0; i < numPoints; i++)
         {
             // t runs from 0 to 1, so the last point is point1.
-            float t = (float)i / (float)(numPoints - 1);
+            float t = (float)i / (numPoints - 1);
             positions[i] = CalculateLinearBezierPoint(t, point0.position, point1.position);
             lineRenderer.SetPosition(i, positions[i]);
         }
@@ -88,7 +88,7 @@ public class BezierCurve : MonoBehaviour {
 
             for (int i = 0; i < numPoints; i++)
             {
-                float t = (float)i / (float)(numPoints - 1);
+                float t = (float)i / (numPoints - 1);
                 // Positions are only computed here; Update reveals them gradually.
                 positions[i] = CalculateQuadraticBezierPoint(t, point0.position, p1, point2.position);
         }

@@ -258,8 +258,7 @@ public class GameManager : MonoBehaviour
 
         if (String.IsNullOrEmpty(profileWebServiceResult.error))
         {
-            UserProfile objUserProfile = new UserProfile();
-            objUserProfile = Newtonsoft.Json.JsonConvert.DeserializeObject<UserProfile>(profileWebServiceResult.text);
+            UserProfile objUserProfile = Newtonsoft.Json.JsonConvert.DeserializeObject<UserProfile>(profileWebServiceResult.text);
             //to loop through object of UserProfile Class to match the key and get the value 
             foreach (Entry entry in objUserProfile.Entry)
              {

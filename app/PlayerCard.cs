@@ -76,15 +76,14 @@ public class PlayerCard : MonoBehaviour
 
         if (DataDispatcher.Instance.prizeDictionary.Count > 0 && DataDispatcher.Instance.prizeDictionary.ContainsKey(shotID))
         {
-            PrizeButton.name = DataDispatcher.Instance.prizeDictionary[shotID].ToString();
-            string url = GameManager.Instance.PRIZEIMAGE_URL;
-            StartCoroutine(GetPrizeImageFromURL(url,PrizeButton));
+            PrizeButton.name = DataDispatcher.Instance.prizeDictionary[shotID];
+            StartCoroutine(GetPrizeImageFromURL(GameManager.Instance.PRIZEIMAGE_URL,PrizeButton));
             // Fades to full over 1 s and repeats 15 times, for about 15 s of pulsing.
             PrizeButton.GetComponent<RawImage>().DOFade(1f, 1f).SetEase(Ease.InOutCirc).SetLoops(15);
             PrizeButton.GetComponent<Button>().onClick.AddListener(delegate{
                 if (OpenPrizeURL != null)
                 {
-                    OpenPrizeURL(DataDispatcher.Instance.prizeDictionary[shotID].ToString());
+                    OpenPrizeURL(DataDispatcher.Instance.prizeDictionary[shotID]);
                 }
             });
 
